@@ -1,0 +1,26 @@
+/*
+ * Marks itself as GameModeManager's current target while the pointer is over it. During a drag
+ * this works because the dragged image ignores raycasts.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+using DG.Tweening.Core;
+using DG.Tweening.Plugins.Options;
+
+public class InteractiveTarget : BaseInteractive
+{
+    public override void OnMouseEnter()
+    {
+        GameModeManager.Instance.ManageCurrentTarget(this);
+    }
+
+    public override void OnMouseExit()
+    {
+        GameModeManager.Instance.ManageCurrentTarget(null);
+    }
+
+    public override void MouseDown()
+    {
+    }
+}
