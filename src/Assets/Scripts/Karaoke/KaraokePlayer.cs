@@ -195,6 +195,7 @@ namespace Assets.Scripts.Karaoke
             while (percentageCountdownSlider <= 1f)
             {
                 lPercentage += Time.deltaTime * 1000;
+                percentageCountdownSlider = lPercentage / startLyricsTime;
                 if (lPercentage >= startSecondsTime && !secondsStarted)
                 {
                     StartCoroutine(myCountdownSecondsCoroutine);

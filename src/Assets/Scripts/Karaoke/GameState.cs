@@ -1,0 +1,4 @@
+namespace Assets.Scripts.Karaoke
+{
+    public enum GameState { iddle, Playing, Paused }
+}

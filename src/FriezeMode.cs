@@ -1,0 +1,4 @@
+/// <summary>
+///  Le mode de jeu de la frise : Découverte ou Jeu
+/// </summary>
+public enum FriezeMode { discoveryMode, gameMode }
