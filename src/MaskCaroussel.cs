@@ -83,7 +83,8 @@ public class MaskCaroussel : MonoBehaviour
 
         bool shouldMove = false;
         // Forward is refused on the last page and back on the first, and any call during a tween
-        // does nothing, so the index stays within 1.._limitScrollIndex.
+        // does nothing, so the index stays within 1.._limitScrollIndex; a refusal at an end drops
+        // the pending steps, so that it does not swallow the next request.
         if (!isTweening && signObject == -1 && _currentScrollIndex != _limitScrollIndex)
         {
             shouldMove = true;
@@ -94,8 +95,8 @@ public class MaskCaroussel : MonoBehaviour
             shouldMove = true;
             _currentScrollIndex--;
         }
-        else
-            shouldMove = false;
+        else if (!isTweening)
+            timesToScroll = 0;
 
         if (shouldMove)
         {
