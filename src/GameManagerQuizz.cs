@@ -593,6 +593,7 @@ public class GameManagerQuizz : MonoBehaviour
 
         /*AUTRES BRIDES*/
 
+        StopCoroutine("Counter");
         UIManagerQuizz.Instance.timerClock.fillAmount = 1;
         UIManagerQuizz.Instance.timerClock.color = basicColor;
 
