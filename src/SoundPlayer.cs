@@ -119,7 +119,7 @@ public class SoundPlayer : MonoBehaviour
         m_audioSourceComp.Play();
         m_imageComp.sprite = m_playingSprite;
 
-        StartCoroutine(SoundTester(SetDefaultState));
+        StartCoroutine(SoundTester(Stop));
 
         foreach (SoundPlayer item in ContextPageManager.Instance._soundPlayers)
         {
