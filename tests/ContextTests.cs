@@ -23,8 +23,7 @@ public class ContextTests : SceneTest, IDisposable
         Add<GameManagerContexte>(Obj("GM", root));
         var cont = Obj("Pages", root);
         var g = cont.AddComponent<GridLayoutGroup>();
-        g.cellSize = new Vector2(2048, 1200);
-        g.enabled = grid;
+        (g.cellSize, g.enabled) = (new Vector2(2048, 1200), grid);
         var cpm = Add<ContextPageManager>(cont, "selector", Obj("Selector", root, false));
         for (int i = 0; i < 3; i++)
         {
@@ -56,7 +55,9 @@ public class ContextTests : SceneTest, IDisposable
         root.SetActive(true);
     }
 
+    static Vector2 Size(string name) => ((RectTransform)GameObject.Find(name).transform).sizeDelta;
     static T Ui<T>(string field) => Host.Get<T>(UIManagerContexte.Instance, field);
+    static bool Arrow(string side) => Ui<GameObject>("m_" + side + "Arrow").activeSelf;
     static AudioSource Src(SoundPlayer p) => p.GetComponent<AudioSource>();
     static TextMeshProUGUI PopText => Popin.instance.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
 
@@ -74,10 +75,10 @@ public class ContextTests : SceneTest, IDisposable
         Assert.Equal(-1f, cpm.transform.localPosition.x);
         Assert.Equal("Montagne", title.text);
         Assert.Equal(new Color(.5f, .5f, .25f), Ui<Image>("m_TitleBG").color);
-        Assert.False(Ui<GameObject>("m_rightArrow").activeSelf);
-        Assert.True(Ui<GameObject>("m_leftArrow").activeSelf);
-        Assert.Equal(new Vector2(100, 1120), ((RectTransform)GameObject.Find("Menu").transform).sizeDelta);
-        Assert.Equal(new Vector2(100, 1200), ((RectTransform)GameObject.Find("BackgroundSoundSelection").transform).sizeDelta);
+        Assert.False(Arrow("right"));
+        Assert.True(Arrow("left"));
+        Assert.Equal(new Vector2(100, 1120), Size("Menu"));
+        Assert.Equal(new Vector2(100, 1200), Size("BackgroundSoundSelection"));
         Assert.Equal(new[] { 1, 1, 1, 0 }, Enumerable.Range(0, 4).Select(i => cpm.contextPages[0].transform.GetChild(i).DOKill()));
 
         var p = cpm._soundPlayers[0];
@@ -87,9 +88,9 @@ public class ContextTests : SceneTest, IDisposable
         Host.RunFor(1.6f);
         Assert.Equal(2047f, cpm.transform.localPosition.x);
         Assert.Equal("Ville", title.text);
-        Assert.True(Ui<GameObject>("m_rightArrow").activeSelf && Ui<GameObject>("m_leftArrow").activeSelf);
+        Assert.True(Arrow("right") && Arrow("left"));
         UIManagerContexte.Instance.SwitchCard(false);
-        Assert.False(Ui<GameObject>("m_leftArrow").activeSelf);
+        Assert.False(Arrow("left"));
 
         GameManagerContexte.Instance.SceneLoader("Quizz");
         Assert.True(Host.RunUntil(() => Host.ActiveScene == "Quizz"));
@@ -115,10 +116,9 @@ public class ContextTests : SceneTest, IDisposable
         Host.Frames(2);
         var cpm = ContextPageManager.Instance;
         var ps = cpm._soundPlayers;
-        var p = ps[0];
+        var (p, pop) = (ps[0], Popin.instance.transform);
         var image = p.GetComponent<Image>();
         var idle = image.sprite;
-        var pop = Popin.instance.transform;
         Host.Click(p.gameObject);
         ps.ForEach(x => x.transform.DOKill());
         Host.Frames(35);
