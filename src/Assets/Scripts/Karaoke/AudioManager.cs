@@ -198,6 +198,7 @@ namespace Assets.Scripts.Karaoke
 
                     GameManagerKaraoke.Instance.ResetKaraoke();
 
+                    myCheckEndMusicCoroutine = CheckEndSongCoroutine();
                     yield break;
                 }
 
@@ -238,6 +239,7 @@ namespace Assets.Scripts.Karaoke
                 if (CheckIfRecorded())
                 {
                     isPlayingBack = pBool;
+                    replayStopWatch.Start();
                     StartCoroutine(myCheckReplayEndedCoroutine);
                     audioSourceSongReplay.Play();
                     audioSourceRecordReplay.Play();
@@ -247,6 +249,7 @@ namespace Assets.Scripts.Karaoke
             else
             {
                 isPlayingBack = pBool;
+                replayStopWatch.Stop();
                 StopCoroutine(myCheckReplayEndedCoroutine);
                 audioSourceSongReplay.Pause();
                 audioSourceRecordReplay.Pause();

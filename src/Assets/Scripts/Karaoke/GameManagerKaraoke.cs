@@ -200,6 +200,7 @@ namespace Assets.Scripts.Karaoke
             {
 
                 AudioManager.Instance.StopReplay();
+                CallBackEndReplay();
             }
             PopUpListenBackAnimation.Play(listenBackOpened ? CLOSE_POPUP_LISTEN_BACK : OPEN_POPUP_LISTEN_BACK);
 
