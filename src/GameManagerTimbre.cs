@@ -254,8 +254,8 @@ public class GameManagerTimbre : MonoBehaviour
         Instance.endingScreen.SetActive(false);
 
         currentGameMode = GameMode.ghost;
-        lvlObjListM2[currentStage - 1].SetActive(true);
         lvlObjListM2[currentStage - 1].GetComponent<LevelManagerTimbre>().InitInstrumentsM2();
+        lvlObjListM2[currentStage - 1].SetActive(true);
 	}
 
     public void     SceneLoader(string desiredScene)
@@ -386,13 +386,13 @@ public class GameManagerTimbre : MonoBehaviour
         StopAllCoroutines();
         clearGame(); // allow gameManager to reset in current level
 
+        UIManagerTimbre.Instance.levelSelector.SetActive(true);
         if (isEnd == true)
         {
             GlobalDataSettings(currentStage + 1);
             LevelLocker();
             UIManagerTimbre.Instance.levelSelector.GetComponent<MaskCaroussel>().MoveContentEvent(1);
         }
-        UIManagerTimbre.Instance.levelSelector.SetActive(true);
         UIManagerTimbre.Instance.MenuBtn.SetActive(true);
         UIManagerTimbre.Instance.LevelBtn.SetActive(false);
         UIManagerTimbre.Instance.OpenCloseCurtains(false);
