@@ -254,8 +254,8 @@ public class GameManagerTimbre : MonoBehaviour
         Instance.endingScreen.SetActive(false);
 
         currentGameMode = GameMode.ghost;
-        lvlObjListM2[currentStage - 1].GetComponent<LevelManagerTimbre>().InitInstrumentsM2();
         lvlObjListM2[currentStage - 1].SetActive(true);
+        lvlObjListM2[currentStage - 1].GetComponent<LevelManagerTimbre>().InitInstrumentsM2();
 	}
 
     public void     SceneLoader(string desiredScene)

@@ -40,7 +40,7 @@ public class GhostInstrumentPlayer : MonoBehaviour
             GameManagerTimbre.Instance.currentLevelManager.remindersOn = true;
     }
 
-    private void    OnEnable()
+    private void    Start()
     {
         StartCoroutine("Reminder");
     }

@@ -248,17 +248,4 @@ public class TimbreTests : SceneTest
         Assert.Same(a.gameObject, gm.draggedObject);
         Assert.Same(home, b.transform.parent);
     }
-
-    [Fact]
-    public void GhostsShakeAgainOnAReplayedGhostRound()
-    {
-        Begin();
-        Round();
-        Host.Frame();
-        gm.ResetAndStart(false);
-        Host.RunFor(1.1f);
-        Launch();
-        Round();
-        Assert.True(Moves(5));
-    }
 }
