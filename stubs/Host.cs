@@ -18,7 +18,7 @@ using Object = UnityEngine.Object;
 
 namespace StandIn
 {
-    public enum Pointer { Down, Up, Enter, Exit, BeginDrag, Drag, EndDrag, Click }
+    public enum Pointer { Down, Up, Enter, Exit, BeginDrag, Drag, EndDrag }
 
     public static class Host
     {
@@ -98,7 +98,6 @@ namespace StandIn
                     case Pointer.BeginDrag: (b as IBeginDragHandler)?.OnBeginDrag(data); break;
                     case Pointer.Drag: (b as IDragHandler)?.OnDrag(data); break;
                     case Pointer.EndDrag: (b as IEndDragHandler)?.OnEndDrag(data); break;
-                    case Pointer.Click: (b as IPointerClickHandler)?.OnPointerClick(data); break;
                 }
             }
         }

@@ -92,7 +92,6 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public void SendMessage(string methodName)
         {
             foreach (var behaviour in gameObject.components.OfType<Behaviour>().ToList())
