@@ -209,7 +209,7 @@ public class GameManagerTimbre : MonoBehaviour
 
         if (selectedPlayers.ToArray().Length == 0 && selectedInstruments.ToArray().Length == 0) 
         {
-            if (level >= maxLevels)
+            if (currentStage >= maxLevels)
                 nxtLvlTxt.text = "!!!";
             else
                 nxtLvlTxt.text = string.Empty;

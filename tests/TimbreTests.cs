@@ -22,7 +22,7 @@ public class TimbreTests : SceneTest
         var root = Obj("Timbre", active: false);
         GameObject O(string n, GameObject p = null, bool on = true) => Obj(n, p ?? root, on);
         Image Img(GameObject p) => Add<Image>(O("Img", p));
-        List<Image> Imgs(GameObject p) => new List<Image> { Img(p), Img(p), Img(p) };
+        List<Image> Imgs(GameObject p) => Sprites(3).Select(s => { var im = Img(p); im.sprite = s; return im; }).ToList();
         var lvl = O("Level1", on: false);
         var askers = O("Askers", lvl);
         var answ = O("Answerers", lvl);
@@ -217,10 +217,14 @@ public class TimbreTests : SceneTest
         var datas = LaunchScene.Build("Timbre");
         Assert.True(Host.RunUntil(() => gm != null));
         Host.Frame();
+        var scene = pls.Select(p => p.maskedBackground.Select(m => m.sprite).ToList()).ToList();
         for (int done = 0; done < 2; done++)
         {
+            Host.Set(gm, "maxLevels", 2 - done);
             Launch();
+            Assert.Equal(scene, pls.Select(p => p.maskedBackground.Select(m => m.sprite).ToList()));
             Round();
+            Assert.Equal(done == 1 ? "!!!" : string.Empty, gm.nxtLvlTxt.text);
             SoundManagerTimbre.Instance.ResumeMusic();
             gm.ResetAndStart(done == 1);
             Assert.True(ui.levelSelector.activeSelf && ui.MenuBtn.activeSelf);
