@@ -272,6 +272,41 @@ public class KaraokeTests : SceneTest
     }
 
     [Fact]
+    public void PausingWhileRecordingFinishesTheRecording()
+    {
+        Launch();
+        Rec.ManageRecording();
+        Assert.True(Host.RunUntil(() => !Ui.isCurtainsAnimationPlaying));
+        Host.RunFor(0.3f);
+        Gm.PlayPauseKaraoke();
+        Assert.True(Host.RunUntil(() => G<bool>(Gm, "listenBackOpened")));
+        Gm.StartStopKaraokeReplay();
+        Assert.True(Am.audioSourceSongReplay.isPlaying && Am.audioSourceRecordReplay.isPlaying);
+        Am.SaveAudioClipsReplay();
+        var path = Path.Combine(Application.persistentDataPath, "QuelquesMixeries.wav");
+        Assert.True(File.Exists(path));
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void ACountdownStartingWithTheSongCountsOnceASecond()
+    {
+        Scene();
+        Host.Frame();
+        Host.Set(KaraokePlayer.Instance, "countdownSettedTime", 2);
+        Host.Click(GameObject.Find("SongButton1"));
+        var count = G<TextMeshProUGUI>(KaraokePlayer.Instance, "countdownText");
+        Gm.PlayPauseKaraoke();
+        Host.RunFor(0.5f);
+        Gm.PlayPauseKaraoke();
+        Host.RunFor(0.3f);
+        Assert.Equal("2", count.text);
+        Gm.PlayPauseKaraoke();
+        Host.RunFor(0.6f);
+        Assert.Equal("1", count.text);
+    }
+
+    [Fact]
     public void SongEndResetsEveryPlay()
     {
         Launch(0.5f);

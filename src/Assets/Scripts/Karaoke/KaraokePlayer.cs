@@ -175,8 +175,8 @@ namespace Assets.Scripts.Karaoke
             {
                 if (pState)
                 {
-                    StartCoroutine(myCountdownLyricsCoroutine);
                     if (myCountdownSecondsCoroutine != null && secondsStarted) StartCoroutine(myCountdownSecondsCoroutine);
+                    StartCoroutine(myCountdownLyricsCoroutine);
                 }
                 else
                 {

@@ -249,12 +249,14 @@ namespace Assets.Scripts.Karaoke
 
             DisplayHideResetButton(false);
 
-            // Closes the curtains by playing the clip backwards and swaps the record sprite to
-            // "on". Because isRecording is cleared here, OnEndCurtainsAnimation takes its
-            // non-recording branch when that clip ends, unless the flag is set again first.
+            // Finishes the recording while the song fades out, closes the curtains by playing the clip
+            // backwards and swaps the record sprite to "on". Because isRecording is cleared here,
+            // OnEndCurtainsAnimation takes its non-recording branch when that clip ends and opens the
+            // listen-back pop-in, unless the flag is set again first.
             if (AudioRecorder.Instance.isRecording)
             {
                 PlayOpenCurtainsAnim(false, true);
+                AudioRecorder.Instance.StartStopAudioRecording(false);
                 AudioRecorder.Instance.isRecording = false;
             }
         }
