@@ -15,13 +15,13 @@ public class InstrumentPlayer : MonoBehaviour
     public List<Image>              maskedBackground;
     [HideInInspector]
     public int                      wiggleTween;
-    private Sprite[]                sceneBackgrounds;
+    private List<Sprite>            sceneBackgrounds;
 
     // Remet les fonds de la scène avant chaque manche
     public void     Init()
     {
         if (sceneBackgrounds == null)
-            sceneBackgrounds = maskedBackground.ConvertAll(img => img.sprite).ToArray();
+            sceneBackgrounds = maskedBackground.ConvertAll(img => img.sprite);
         for (int i = 0; i < maskedBackground.Count; i++)
             maskedBackground[i].sprite = sceneBackgrounds[i];
         wiggleTween = LeanTween.rotate(gameObject, new Vector3(0f, 0f, 5f), 0.5f).setLoopPingPong().id;
