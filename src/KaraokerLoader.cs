@@ -51,6 +51,7 @@ public class KaraokerLoader : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         instance = this;
 

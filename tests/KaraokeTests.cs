@@ -125,6 +125,10 @@ public class KaraokeTests : SceneTest
             datas.previousScene = "Karaoke";
             Gm.ExitKaraoke();
         }
+        // The record button's animation, launched twice, stops when a recording starts.
+        Rec.ManageRecording();
+        Host.Frames(3);
+        Assert.True(GameObject.Find("JA") == null);
     }
 
     [Fact]
@@ -195,6 +199,9 @@ public class KaraokeTests : SceneTest
             Assert.Equal(pages, string.Concat(intro.Cast<Transform>().Select(p => p.gameObject.activeSelf ? 1 : 0)));
         }
         Assert.False(intro.parent.gameObject.activeSelf);
+        var ui = Ui;
+        Add<UIManagerKaraoke>(Obj("Copy"));
+        Assert.Same(ui, Ui);
     }
 
     [Fact]
@@ -226,8 +233,15 @@ public class KaraokeTests : SceneTest
         var wav = File.ReadAllBytes(path);
         File.Delete(path);
         short At(int i) => BitConverter.ToInt16(wav, 44 + 2 * i);
-        Assert.Equal(new short[] { 16383, -8191, 0 }, new[] { At(0), At(1), At(2) });
-        foreach (int k in new[] { 0, got.Length / 2 }) Assert.Equal((short)(got[k] * short.MaxValue), At(mic.samples + k));
+        // A stereo 44100 Hz mix as long as the microphone's clip: each frame adds the take's and the song's samples.
+        Assert.Equal(44 + 4 * (long)mic.samples * 44100 / 48000, wav.Length);
+        var voice = new float[mic.samples];
+        mic.GetData(voice, 0);
+        foreach (int k in new[] { 0, 1, got.Length / 2, got.Length + 1 })
+        {
+            var both = (short)((voice[k * 48000L / 44100] + (k < got.Length ? got[k] : 0)) * short.MaxValue);
+            Assert.Equal((both, both), (At(2 * k), At(2 * k + 1)));
+        }
 
         Gm.StartStopKaraokeReplay();
         Host.Frames(3);
@@ -294,7 +308,7 @@ public class KaraokeTests : SceneTest
         Scene();
         Host.Frame();
         Host.Set(KaraokePlayer.Instance, "countdownSettedTime", 2);
-        Host.Click(GameObject.Find("SongButton1"));
+        Host.Click(GameObject.Find("SongButton2"));
         var count = G<TextMeshProUGUI>(KaraokePlayer.Instance, "countdownText");
         Gm.PlayPauseKaraoke();
         Host.RunFor(0.5f);
@@ -304,6 +318,18 @@ public class KaraokeTests : SceneTest
         Gm.PlayPauseKaraoke();
         Host.RunFor(0.6f);
         Assert.Equal("1", count.text);
+    }
+
+    [Fact]
+    public void ALineStartingAtThePreviewTimeShowsAtOnce()
+    {
+        Scene();
+        Host.Frame();
+        Host.Set(KaraokePlayer.Instance, "previewTime", 1500f);
+        Host.Click(GameObject.Find("SongButton1"));
+        Gm.PlayPauseKaraoke();
+        Host.RunFor(0.2f);
+        Assert.Equal("LA LA LA PREMIER VERS", G<TextMeshProUGUI>(G<TextSubtitle>(KaraokePlayer.Instance, "textSubtitle0"), "normalText").text);
     }
 
     [Fact]

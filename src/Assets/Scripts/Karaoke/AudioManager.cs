@@ -82,6 +82,7 @@ namespace Assets.Scripts.Karaoke
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
 
@@ -133,6 +134,8 @@ namespace Assets.Scripts.Karaoke
         {
             audioSourceSong.Pause();
             songStopWatch.Stop();
+            StopCoroutine(myCheckEndMusicCoroutine);
+            StopCoroutine(myPlayerSliderCoroutine);
             KaraokePlayer.Instance.StartStopKaraoke(false);
         }
 
@@ -179,7 +182,10 @@ namespace Assets.Scripts.Karaoke
             songStopWatch.Reset();
             this.audioSourceSong.Stop();
 
-            StopCoroutine(myPlayerSliderCoroutine);
+            if (myPlayerSliderCoroutine != null)
+                StopCoroutine(myPlayerSliderCoroutine);
+            if (myCheckEndMusicCoroutine != null)
+                StopCoroutine(myCheckEndMusicCoroutine);
             _progressSlider = 0;
             _playerSlider.value = 0;
         }
@@ -313,17 +319,16 @@ namespace Assets.Scripts.Karaoke
         {
             if (clips == null || clips.Length == 0) return null;
 
+            // The mix is stereo at 44100 Hz and lasts as long as the longest clip.
             int length = 0;
             for (int i = 0; i < clips.Length; i++)
             {
                 if (clips[i] == null) continue;
-                length += clips[i].samples * clips[i].channels;
+                length = System.Math.Max(length, (int)((long)clips[i].samples * 44100 / clips[i].frequency) * 2);
 
             }
 
             float[] data = new float[length];
-
-            length = 0;
 
             for (int i = 0; i < clips.Length; i++)
             {
@@ -332,8 +337,12 @@ namespace Assets.Scripts.Karaoke
                 float[] buffer = new float[clips[i].samples * clips[i].channels];
 
                 clips[i].GetData(buffer, 0);
-                buffer.CopyTo(data, length);
-                length += buffer.Length;
+                // Adds the clip's sample at the same time to each channel; a mono clip feeds both.
+                for (int j = 0; j < length; j++)
+                {
+                    long frame = (long)(j / 2) * clips[i].frequency / 44100;
+                    if (frame < clips[i].samples) data[j] += buffer[frame * clips[i].channels + j % 2 % clips[i].channels];
+                }
             }
 
             if (length == 0) return null;

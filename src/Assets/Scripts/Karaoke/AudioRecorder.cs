@@ -41,6 +41,7 @@ namespace Assets.Scripts.Karaoke
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
 

@@ -250,6 +250,7 @@ namespace Assets.Scripts.Karaoke
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
 

@@ -135,6 +135,7 @@ namespace Assets.Scripts.Karaoke
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
 
@@ -151,7 +152,7 @@ namespace Assets.Scripts.Karaoke
 
             startLyricsTime = _currentSongLines[0].StartMilli;
 
-            if (startLyricsTime >= countdownSettedTime)
+            if (startLyricsTime >= countdownSettedTime * 1000)
             {
                 percentageCountdownSlider = 0f;
 

@@ -110,6 +110,7 @@ namespace Assets.Scripts.Karaoke
             if (instance != null && instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
 
             instance = this;
@@ -282,9 +283,9 @@ namespace Assets.Scripts.Karaoke
         IEnumerator AnimationRecordButtonCoroutine()
         {
             recordButtonJA.Play();
-            // When the wait ends, SetActiveRecordButtonJA(true) starts a new coroutine stored in
-            // the same field, so the animation repeats every waitTimeJA seconds until it is
-            // switched off; a wait of 0 lasts one frame.
+            // When the wait ends, SetActiveRecordButtonJA(true) replaces this coroutine with a new
+            // one stored in the same field, so the animation repeats every waitTimeJA seconds until
+            // it is switched off; a wait of 0 lasts one frame.
             yield return new WaitForSeconds(waitTimeJA);
 
             SetActiveRecordButtonJA(true);
@@ -296,12 +297,13 @@ namespace Assets.Scripts.Karaoke
 
             if (pActivate)
             {
+                if (myRecordButtonJACoroutine != null) StopCoroutine(myRecordButtonJACoroutine);
                 myRecordButtonJACoroutine = AnimationRecordButtonCoroutine();
                 StartCoroutine(myRecordButtonJACoroutine);
             }
             else
             {
-                // Stops the latest coroutine of that chain, the one the field holds.
+                // Stops the chain's current coroutine, the one the field holds.
                 StopCoroutine(myRecordButtonJACoroutine);
             }
         }
