@@ -156,7 +156,7 @@ public class AnswerElements : MonoBehaviour
 
         if ((Input.mousePosition == oldMousePos))
         {
-            
+            EndDrag();
         }
         else if ((GameManagerQuizz.Instance.answerFound && QuestionAsker.Instance.isOverred))
         {

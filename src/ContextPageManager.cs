@@ -30,6 +30,7 @@ public class ContextPageManager : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         instance = this;

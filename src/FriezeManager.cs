@@ -40,6 +40,7 @@ public class FriezeManager : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
     }

@@ -26,6 +26,7 @@ public class GameManager : MonoBehaviour {
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
 

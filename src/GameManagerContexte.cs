@@ -24,6 +24,7 @@ public class GameManagerContexte : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         instance = this;

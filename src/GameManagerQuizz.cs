@@ -20,6 +20,7 @@ public class GameManagerQuizz : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         instance = this;
@@ -54,7 +55,7 @@ public class GameManagerQuizz : MonoBehaviour
     int _sameGenreAnswer;
     int _equalGenreAnswer;
 
-    bool debugMode;
+    bool debugMode = true;
 
     public List<QuestionElements> myEasyQuestions;   //Toutes les q
     public List<QuestionElements> myHardQuestions;   //Toutes les q

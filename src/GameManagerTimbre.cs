@@ -69,7 +69,10 @@ public class GameManagerTimbre : MonoBehaviour
 	void Awake()
 	{
 		if (instance != null && instance != this)
+		{
 			Object.Destroy(gameObject);
+			return;
+		}
         instance = this;
 	}
 
@@ -273,7 +276,7 @@ public class GameManagerTimbre : MonoBehaviour
         {
             UIManagerTimbre.Instance.levelsBtns[i].interactable = true;
             if (i > globalTimbreLevel - 1 && debugMode == false)
-                UIManagerTimbre.Instance.levelsBtns[i].interactable = true;  
+                UIManagerTimbre.Instance.levelsBtns[i].interactable = false;  
         }
     }
 

@@ -35,6 +35,7 @@ public class GameModeManager : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
     }

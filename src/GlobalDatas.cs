@@ -93,6 +93,7 @@ public class GlobalDatas : MonoBehaviour {
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
         loadingSceneObject.SetActive(false);
@@ -240,6 +241,7 @@ public class GlobalDatas : MonoBehaviour {
 
     public void LoadSceneAsync(string desiredScene)
     {
+        if (isFading) return;
         Resources.UnloadUnusedAssets();
 
         sceneToLoad = desiredScene;

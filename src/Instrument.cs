@@ -76,8 +76,7 @@ public class Instrument : MonoBehaviour
         if (Input.mousePosition == oldMousePos)
         {
             PlayClip();
-            GameManagerTimbre.Instance.isDragging = false;
-            GameManagerTimbre.Instance.draggedObject = null;
+            EndDrag();
         }
         else if (GameManagerTimbre.Instance.pairFound)
         {

@@ -145,9 +145,10 @@ public class MaskCaroussel : MonoBehaviour
     }
     public void MoveContentEvent(int pInt)
     {
-        // Adds to any steps still pending instead of replacing them; the new coroutine reads its
-        // direction from the summed count.
+        // Adds to any steps still pending instead of replacing them; the new coroutine, which
+        // replaces the running one, reads its direction from the summed count.
         timesToScroll += pInt;
+        if (myScrollCoroutine != null) StopCoroutine(myScrollCoroutine);
         myScrollCoroutine = ScrollCoroutine();
         StartCoroutine(myScrollCoroutine);
     }

@@ -26,6 +26,7 @@ public class MaskManager : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
         _animatorComponent = GetComponent<Animator>();

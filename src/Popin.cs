@@ -31,6 +31,7 @@ public class Popin : MonoBehaviour
         if (_instance != null && _instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         _instance = this;

@@ -15,6 +15,7 @@ public class QuestionAsker : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         instance = this;
 

@@ -17,7 +17,10 @@ public class SoundManagerTimbre : MonoBehaviour
     void Awake()
     {
         if (instance != null && instance != this)
+        {
             Object.Destroy(gameObject);
+            return;
+        }
         instance = this;
     }
 

@@ -120,7 +120,7 @@ public class TextSubtitle : MonoBehaviour
             }
             else if (elapsedTime >= timeToDisplay)
             {
-                if (timeToDisplay > 0)
+                if (timeToDisplay >= 0)
                 {
                     SetTexts();
                     yield return new WaitForEndOfFrame();

@@ -40,6 +40,7 @@ public class UIManager : MonoBehaviour {
 		if (instance != null && instance != this)
 		{
 			Destroy(this.gameObject);
+			return;
 		}
 		instance = this;
 	    m_canvasRect = GetComponent<RectTransform>();

@@ -55,6 +55,7 @@ public class UIManagerContexte : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         instance = this;
@@ -223,14 +224,16 @@ public class UIManagerContexte : MonoBehaviour
     void UpdateUI()
     {
         // The left arrow is hidden at index 0 or below and the right arrow at the last page or
-        // beyond; only the pages in between show both again.
+        // beyond; the other arrow shows again, and the pages in between show both.
         if (m_currentContextPage <= 0)
         {
             m_leftArrow.SetActive(false);
+            m_rightArrow.SetActive(m_cpManager.contextPages.Count > 1);
         }
         else if (m_currentContextPage >= m_cpManager.contextPages.Count - 1)
         {
             m_rightArrow.SetActive(false);
+            m_leftArrow.SetActive(true);
         }
         else
         {

@@ -52,7 +52,10 @@ public class UIManagerQuizz : MonoBehaviour
     private void Awake()
     { 
         if (instance != null && instance != this)
+        {
             Object.Destroy(gameObject);
+            return;
+        }
         instance = this;
         prefabAnswerContainerList = new List<GameObject>();
 

@@ -38,7 +38,10 @@ public class UIManagerTimbre : MonoBehaviour
     private void Awake()
     {
         if (instance != null && instance != this)
+        {
             Object.Destroy(gameObject);
+            return;
+        }
         instance = this;
         _instruContainerList = new List<GameObject>();
     }

@@ -1,5 +1,6 @@
 /*
- * Sets this rect's anchors and centres its pivot once, on Start; Update does nothing.
+ * Stretches this rect over its parent with its anchors and centres its pivot once, on Start;
+ * Update does nothing.
  */
 using UnityEngine;
 
@@ -10,8 +11,8 @@ public class ViewportScaler : MonoBehaviour
     void Start()
     {
         rectComp = GetComponent<RectTransform>();
-        rectComp.anchorMin = new Vector2(1, 0);
-        rectComp.anchorMax = new Vector2(0, 1);
+        rectComp.anchorMin = new Vector2(0, 0);
+        rectComp.anchorMax = new Vector2(1, 1);
         rectComp.pivot = new Vector2(0.5f, 0.5f);
     }
 

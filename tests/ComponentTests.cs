@@ -46,8 +46,8 @@ public class ComponentTests : SceneTest
         rect.pivot = Vector2.zero;
         Add<ViewportScaler>(go);
         Host.Frame();
-        Assert.Equal(new Vector2(1, 0), rect.anchorMin);
-        Assert.Equal(new Vector2(0, 1), rect.anchorMax);
+        Assert.Equal(new Vector2(0, 0), rect.anchorMin);
+        Assert.Equal(new Vector2(1, 1), rect.anchorMax);
         Assert.Equal(new Vector2(0.5f, 0.5f), rect.pivot);
     }
 }

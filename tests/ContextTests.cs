@@ -105,6 +105,7 @@ public class ContextTests : SceneTest, IDisposable
         GameManagerContexte.Instance.SceneLoader("Quizz");
         Host.Frame();
         Assert.Equal("", Host.ActiveScene);
+        Host.Clear();
         Assert.Contains("GRID", Assert.Throws<Exception>(() => Scene(true)).Message);
     }
 

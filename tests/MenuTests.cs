@@ -233,6 +233,14 @@ public class MenuTests : SceneTest
         car.MoveContentEvent(-1);
         Host.RunFor(0.3f);
         Assert.Equal(new[] { -200f, 50f }, Pos(car));
+        // Back three times while a step forward runs: the pages only go back.
+        car.MoveContentEvent(-2);
+        Host.RunFor(0.6f);
+        car.MoveContentEvent(1);
+        Host.Frame();
+        for (int i = 0; i < 3; i++) car.MoveContentEvent(-1);
+        Host.RunFor(0.6f);
+        Assert.Equal(new[] { 0f, -150f }, Pos(car));
     }
 
     [Fact]

@@ -68,7 +68,7 @@ public class QuizTests : SceneTest
     AnswerElements Wrong { get { return gm.selectedAnswers.First(a => a != Right); } }
     string Sprite(AnswerElements a) { return a.GetComponent<Image>().sprite.name; }
 
-    void Drop(AnswerElements a, GameObject on)
+    void Drop(AnswerElements a, GameObject on, bool back = false)
     {
         Input.mousePosition = Vector3.zero;
         Host.Send(a.gameObject, Pointer.Down);
@@ -76,6 +76,7 @@ public class QuizTests : SceneTest
         Input.mousePosition = new Vector3(50, 80, 0);
         Host.Send(a.gameObject, Pointer.Drag);
         if (on) Host.Send(on, Pointer.Enter);
+        if (back) Input.mousePosition = Vector3.zero;
         Host.Send(a.gameObject, Pointer.Up);
         if (on) Host.Send(on, Pointer.Exit);
     }
@@ -121,6 +122,10 @@ public class QuizTests : SceneTest
         Drop(Right, null);
         Host.RunFor(0.4f);
         Assert.True(Right.transform.parent == slot && gm.draggedObject == null && !gm.isDragging);
+        Drop(Right, null, back: true);
+        Assert.True(Right.transform.parent == slot && gm.draggedObject == null && !gm.isDragging);
+        Add<QuestionAsker>(Obj("Copy"));
+        Assert.Same(asker, QuestionAsker.Instance);
 
         var first = asker.question;
         var wrong = Wrong;

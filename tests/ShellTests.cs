@@ -31,5 +31,6 @@ public class ShellTests : SceneTest
         Host.Frame();
         Assert.True(copy == null);
         Assert.True(datas != null);
+        Assert.Same(datas, GlobalDatas.Instance);
     }
 }

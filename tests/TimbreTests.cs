@@ -151,6 +151,8 @@ public class TimbreTests : SceneTest
         Assert.True(Host.RunUntil(() => gm.draggedObject == null));
         Assert.Same(home, a.transform.parent);
         Assert.Equal(Vector3.zero, a.transform.localPosition);
+        foreach (var e in new[] { Pointer.Down, Pointer.BeginDrag, Pointer.Up }) Host.Send(a.gameObject, e);
+        Assert.True(a.transform.parent == home && a.imgsComp.All(i => i.raycastTarget));
 
         Drop(a, pls[0].gameObject);
         Assert.Same(a.completionClip, pls[0].playerAudioSource.clip);
@@ -233,6 +235,7 @@ public class TimbreTests : SceneTest
             Assert.All(gh, g => Assert.False(g.audioSource.isPlaying));
             Assert.Equal(1 + done, datas.gameTimbreLevel);
             Assert.Equal(1 + done, PlayerPrefs.GetFloat("gameTimbreLevel", 1));
+            Assert.Equal(new[] { true, done == 1, false }, ui.levelsBtns.Select(b => b.interactable));
             Host.RunFor(.3f);
             Assert.Equal(-100 * done, content.localPosition.x);
         }
