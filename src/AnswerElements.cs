@@ -154,11 +154,11 @@ public class AnswerElements : MonoBehaviour
             return;
         }
 
-        if ((Input.mousePosition == oldMousePos))
+        if (Input.mousePosition == oldMousePos)
         {
             EndDrag();
         }
-        else if ((GameManagerQuizz.Instance.answerFound && QuestionAsker.Instance.isOverred))
+        else if (GameManagerQuizz.Instance.answerFound && QuestionAsker.Instance.isOverred)
         {
             StartCoroutine(GameManagerQuizz.Instance.Completion(true, 2f));
         }

@@ -30,8 +30,6 @@ public class GameManager : MonoBehaviour {
         }
         instance = this;
 
-#pragma warning disable CS0252 // Possible unintended reference comparison; left hand side needs cast
-
 	    if (GameObject.Find("GlobalDatas") != null)
 	    {
 	        debugMode = false;
@@ -41,7 +39,6 @@ public class GameManager : MonoBehaviour {
 	    {
 	        debugMode = true;
 	    }
-#pragma warning restore CS0252 // Possible unintended reference comparison; left hand side needs cast
 
 	}
 

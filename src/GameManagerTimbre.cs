@@ -210,7 +210,7 @@ public class GameManagerTimbre : MonoBehaviour
         isCompleting       = true;
         StartCoroutine(instrument.checkEndSound(() => instrument.gameObject.SetActive(false)));
 
-        if (selectedPlayers.ToArray().Length == 0 && selectedInstruments.ToArray().Length == 0) 
+        if (selectedPlayers.Count == 0 && selectedInstruments.Count == 0) 
         {
             if (currentStage >= maxLevels)
                 nxtLvlTxt.text = "!!!";
@@ -219,7 +219,7 @@ public class GameManagerTimbre : MonoBehaviour
 
             endingScreen.SetActive(true);
         } 
-        else if (selectedPlayers.ToArray().Length != selectedInstruments.ToArray().Length)
+        else if (selectedPlayers.Count != selectedInstruments.Count)
         {
             SceneLoader("Timbre");
         }
@@ -240,7 +240,7 @@ public class GameManagerTimbre : MonoBehaviour
 
     private void    CheckEndGame()
     {
-        if (selectedPlayers.ToArray().Length <= 0 && selectedInstruments.ToArray().Length <= 0)
+        if (selectedPlayers.Count <= 0 && selectedInstruments.Count <= 0)
         {
             PrepareGameMode2();
             clearGame();

@@ -329,8 +329,7 @@ public class GlobalDatas : MonoBehaviour {
 
     public Vector2 GetRandomPos()
     {
-        var result = new Vector2(Random.Range(m_offsetAnimatedImage, m_flowerContainer.rect.width - m_offsetAnimatedImage), Random.Range(m_offsetAnimatedImage, m_flowerContainer.rect.height - m_offsetAnimatedImage));
-        return result;
+        return new Vector2(Random.Range(m_offsetAnimatedImage, m_flowerContainer.rect.width - m_offsetAnimatedImage), Random.Range(m_offsetAnimatedImage, m_flowerContainer.rect.height - m_offsetAnimatedImage));
     }
 
     public Sprite GetRandomSprite()

@@ -17,7 +17,7 @@ public class SoundSelectionMenu : MonoBehaviour
     void Awake()
     {
         // Every menu finds the same object by this name.
-        backGround = GameObject.Find("BackgroundSoundSelection").gameObject;
+        backGround = GameObject.Find("BackgroundSoundSelection");
         backgrndRectComp = backGround.GetComponent<RectTransform>();
         scrollContentRTComp = scrollContent.GetComponent<RectTransform>();
     }

@@ -96,8 +96,7 @@ public class UIManager : MonoBehaviour {
 
     public Vector2 GetCanvasSize()
     {
-        var value = m_canvasRect.sizeDelta;
-        return value;
+        return m_canvasRect.sizeDelta;
 	}
 
     public void DoOutro()
@@ -110,8 +109,7 @@ public class UIManager : MonoBehaviour {
 
     public float GetCanvasHeight()
     {
-        float value = m_canvasRect.sizeDelta.y;
-        return value;
+        return m_canvasRect.sizeDelta.y;
     }
 
 	#endregion

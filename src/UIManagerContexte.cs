@@ -241,7 +241,7 @@ public class UIManagerContexte : MonoBehaviour
             m_rightArrow.SetActive(true);
         }
 
-        m_TitleTxt.DOText("" + m_pagesNames[m_currentContextPage] + "", .5f);
+        m_TitleTxt.DOText(m_pagesNames[m_currentContextPage], .5f);
         UpdateColors();
 
         // Guarded for a scene without a Popin. The popup closes at once so no text stays on from
@@ -264,14 +264,12 @@ public class UIManagerContexte : MonoBehaviour
 
     public Vector2 GetCanvasSize()
     {
-        Vector2 temp = m_canvasRect.sizeDelta;
-        return temp;
+        return m_canvasRect.sizeDelta;
     }
 
 
     public float GetCanvasHeight()
     {
-        float temp = m_canvasRect.sizeDelta.y;
-        return temp;
+        return m_canvasRect.sizeDelta.y;
     }
 }

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Karaoke
             audioSourceSong.volume = (pFade) ? 0 : 1;
 
                        
-            DG.Tweening.TweenCallback tweenCallback = null;
+            TweenCallback tweenCallback = null;
            if(!pFade)
             tweenCallback = TweenPauseComplete;
 

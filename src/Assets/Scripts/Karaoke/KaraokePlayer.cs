@@ -110,7 +110,6 @@ namespace Assets.Scripts.Karaoke
 
         public void LaunchCallBack(int pSelectedSong)
         {
-            string mySongName = allSongName[pSelectedSong - 1];
             _currentSongLines = KaraokerLoader.Instance.GetSong(allSongName[pSelectedSong - 1]);
 
             InitCountdown();

@@ -183,7 +183,7 @@ namespace Assets.Scripts.Karaoke
                     {
                         Image lImage = lChild.GetComponent<Image>();
                         // Shadows keep their color but get an alpha of 0.66.
-                        lImage.color = new Color(lImage.color.r, lImage.color.g, lImage.color.b, (float)0.66);
+                        lImage.color = new Color(lImage.color.r, lImage.color.g, lImage.color.b, 0.66f);
                     }
                 }
                 else
@@ -377,8 +377,7 @@ namespace Assets.Scripts.Karaoke
                 // TimeSpan.Minutes runs from 0 to 59 and hours are not shown, so 83 s reads "01 :
                 // 23".
                 TimeSpan lStopWatch = AudioManager.Instance.songStopWatch.Elapsed;
-                string lDisplayText = CorrectText(lStopWatch.Minutes) + " : " + CorrectText(lStopWatch.Seconds);
-                _timeSong.text = lDisplayText;
+                _timeSong.text = CorrectText(lStopWatch.Minutes) + " : " + CorrectText(lStopWatch.Seconds);
 
                 yield return null;
             }

@@ -45,9 +45,7 @@ namespace Assets.Scripts.Karaoke
 
         public static Color ChangeAlphaPicture(Color pColor, float pNewAlpha)
         {
-            pColor = new Color(pColor.r, pColor.g, pColor.b, pNewAlpha);
-
-            return pColor;
+            return new Color(pColor.r, pColor.g, pColor.b, pNewAlpha);
         }
 
 
