@@ -46,7 +46,7 @@ public class FriezeManager : MonoBehaviour
     }
     void Start()
     {
-        UtilsLib.SwapSprite(gameModeButton, "on"); //On initialise l'état du bouton pourDébloquer par défaut
+        UtilsLib.SwapSprite(gameModeButton, UtilsLib.ON); //On initialise l'état du bouton pourDébloquer par défaut
         currentMode = FriezeMode.discoveryMode;
     }
     #endregion
@@ -62,7 +62,7 @@ public class FriezeManager : MonoBehaviour
             currentMode = FriezeMode.gameMode;
 
             //On met à jour le visuel des boutons, ainsi que la variable currentMode pour le mode Jeu
-            UtilsLib.SwapSprite(gameModeButton, "off");
+            UtilsLib.SwapSprite(gameModeButton, UtilsLib.OFF);
           
         }
 
@@ -72,7 +72,7 @@ public class FriezeManager : MonoBehaviour
             currentMode = FriezeMode.discoveryMode;
 
             //On update les boutons UI et la variable du mode de jeu
-            UtilsLib.SwapSprite(gameModeButton, "on");
+            UtilsLib.SwapSprite(gameModeButton, UtilsLib.ON);
            
         }
 

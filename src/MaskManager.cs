@@ -64,7 +64,7 @@ public class MaskManager : MonoBehaviour
 
         if (!GameManager.Instance.debugMode)
         {
-            GlobalDatas.Instance.loadedContext = maskNum - 1;
+            GlobalDatas.Instance.loadedContext = maskIndex;
         }
 
         maskRect.DOSizeDelta(UIManager.Instance.GetCanvasSize(), 2f, false);

@@ -333,7 +333,7 @@ public class TextSubtitle : MonoBehaviour
     }
     public void CallBackPreviewProgress()
     {
-        previewUpperImage.color = new Color(1, 1, 1, 1);
+        previewUpperImage.color = Color.white;
         myColoringTextCoroutine = ColoringTextCoroutine();
         StartCoroutine(myColoringTextCoroutine);
         // Dropped so that pausing afterwards no longer touches the finished tween.

@@ -324,7 +324,7 @@ namespace Assets.Scripts.Karaoke
             for (int i = 0; i < clips.Length; i++)
             {
                 if (clips[i] == null) continue;
-                length = System.Math.Max(length, (int)((long)clips[i].samples * 44100 / clips[i].frequency) * 2);
+                length = System.Math.Max(length, (int)((long)clips[i].samples * UtilsLib.frequencyScene / clips[i].frequency) * 2);
 
             }
 
@@ -340,14 +340,14 @@ namespace Assets.Scripts.Karaoke
                 // Adds the clip's sample at the same time to each channel; a mono clip feeds both.
                 for (int j = 0; j < length; j++)
                 {
-                    long frame = (long)(j / 2) * clips[i].frequency / 44100;
+                    long frame = (long)(j / 2) * clips[i].frequency / UtilsLib.frequencyScene;
                     if (frame < clips[i].samples) data[j] += buffer[frame * clips[i].channels + j % 2 % clips[i].channels];
                 }
             }
 
             if (length == 0) return null;
 
-            AudioClip result = AudioClip.Create("Combine", length / 2, 2, 44100, false);
+            AudioClip result = AudioClip.Create("Combine", length / 2, 2, UtilsLib.frequencyScene, false);
 
             result.SetData(data, 0);
             return result;

@@ -52,7 +52,7 @@ namespace Assets.Scripts.Karaoke
 
         void Start()
         {
-            microphoneFrequency = 48000;
+            microphoneFrequency = UtilsLib.frequencyMicrophone;
             GameManagerKaraoke.Instance.resetEvent.AddListener(ResetCallBack);
 
             if (Microphone.devices.Length > 0)

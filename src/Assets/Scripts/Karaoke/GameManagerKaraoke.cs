@@ -177,7 +177,7 @@ namespace Assets.Scripts.Karaoke
         //OPEN CALLBACK
         public void CallBackPopUpListenBack()
         {
-            UtilsLib.SwapSprite(ReplayButton, "on");
+            UtilsLib.SwapSprite(ReplayButton, UtilsLib.ON);
         }
 
         [SerializeField]
@@ -216,13 +216,13 @@ namespace Assets.Scripts.Karaoke
         public void StartStopKaraokeReplay()
         {
             isPlayingBack = !isPlayingBack;
-            UtilsLib.SwapSprite(ReplayButton, isPlayingBack ? "off" : "on");
+            UtilsLib.SwapSprite(ReplayButton, isPlayingBack ? UtilsLib.OFF : UtilsLib.ON);
             AudioManager.Instance.PlayPauseReplay(isPlayingBack);
         }
 
         public void CallBackEndReplay()
         {
-            UtilsLib.SwapSprite(ReplayButton, "on");
+            UtilsLib.SwapSprite(ReplayButton, UtilsLib.ON);
             isPlayingBack = false;
         }
 

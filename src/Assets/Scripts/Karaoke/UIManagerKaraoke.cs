@@ -139,7 +139,7 @@ namespace Assets.Scripts.Karaoke
             GameManagerKaraoke.Instance.resetEvent.AddListener(ResetCallBack);
             GameManagerKaraoke.Instance.launchEvent.AddListener(LaunchCallBack);
 
-            UtilsLib.SwapSprite(RecordButton, "on");
+            UtilsLib.SwapSprite(RecordButton, UtilsLib.ON);
 
             leftCurtainInitPos = leftCurtainRT.anchoredPosition;
             rightCurtainInitPos = rightCurtainRT.anchoredPosition;
@@ -233,7 +233,7 @@ namespace Assets.Scripts.Karaoke
         /// </summary>
         public void PlayCallBack()
         {
-            UtilsLib.SwapSprite (PlayButton , "on");
+            UtilsLib.SwapSprite (PlayButton , UtilsLib.ON);
             // Resumes the shared time enumerator instead of starting a second loop.
             StartCoroutine(myUpdateTimeTextCoroutine);
 
@@ -245,7 +245,7 @@ namespace Assets.Scripts.Karaoke
         /// </summary>
         public void StopCallBack()
         {
-            UtilsLib.SwapSprite (PlayButton , "off");
+            UtilsLib.SwapSprite (PlayButton , UtilsLib.OFF);
             StopCoroutine(myUpdateTimeTextCoroutine);
 
             DisplayHideResetButton(false);
@@ -267,8 +267,8 @@ namespace Assets.Scripts.Karaoke
         /// </summary>
         public void ResetCallBack()
         {
-            UtilsLib.SwapSprite (PlayButton, "off");
-            UtilsLib.SwapSprite (RecordButton, "on");
+            UtilsLib.SwapSprite (PlayButton, UtilsLib.OFF);
+            UtilsLib.SwapSprite (RecordButton, UtilsLib.ON);
             _timeSong.text = BASE_TIME_TEXT_STRING;
             // The enumerator is kept, so the next play resumes the same loop, which then shows the
             // current stopwatch value.
@@ -332,7 +332,7 @@ namespace Assets.Scripts.Karaoke
             }
 
             if (pSpecial)
-                UtilsLib.SwapSprite(RecordButton, "on");
+                UtilsLib.SwapSprite(RecordButton, UtilsLib.ON);
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace Assets.Scripts.Karaoke
                 {
                     // Display shut down the record button sprite 
                     print("Mixeries");
-                    UtilsLib.SwapSprite(RecordButton, "off");
+                    UtilsLib.SwapSprite(RecordButton, UtilsLib.OFF);
                     AudioRecorder.Instance.StartStopAudioRecording(true);
                 }
                 else
