@@ -95,27 +95,25 @@ public class GhostInstrumentPlayer : MonoBehaviour
 
     private IEnumerator Reminder()
     {
-        {
-            int lCounter = 0;
-            int lRandNum = 0;
-            bool lFlag = true;
+        int lCounter = 0;
+        int lRandNum = 0;
+        bool lFlag = true;
 
-            while (true)
+        while (true)
+        {
+            lCounter++;
+            if (lFlag)
             {
-                lCounter++;
-                if (lFlag)
-                {
-                    lRandNum = Random.Range(0, 200);
-                    lFlag = false;
-                }
-                if (lCounter >= lRandNum)
-                {
-                    activationBtn.GetComponent<RectTransform>().DOShakePosition(1f, 2f,10,90f , true, true);
-                    lFlag = true;
-                    lCounter = 0;
-                }
-                yield return null ;
+                lRandNum = Random.Range(0, 200);
+                lFlag = false;
             }
+            if (lCounter >= lRandNum)
+            {
+                activationBtn.GetComponent<RectTransform>().DOShakePosition(1f, 2f,10,90f , true, true);
+                lFlag = true;
+                lCounter = 0;
+            }
+            yield return null ;
         }
     }
 }

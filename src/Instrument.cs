@@ -93,20 +93,18 @@ public class Instrument : MonoBehaviour
     // Si c'est le cas j'adapte à la souris
     public void InitDrag()
     {
-        {
-            if (GameManagerTimbre.Instance.draggedObject != null)
-                return;
+        if (GameManagerTimbre.Instance.draggedObject != null)
+            return;
 
-            transform.SetParent(UIManagerTimbre.Instance.UIContainer.transform);
-            UIManagerTimbre.Instance.instruMenu.GetComponent<ScrollRect>().enabled = false;
-            initPos = goRT.localPosition;
+        transform.SetParent(UIManagerTimbre.Instance.UIContainer.transform);
+        UIManagerTimbre.Instance.instruMenu.GetComponent<ScrollRect>().enabled = false;
+        initPos = goRT.localPosition;
 
-            GameManagerTimbre.Instance.isDragging = true;
-            GameManagerTimbre.Instance.draggedObject = gameObject;
-            // je déclare que si je drag, la fonction ne peut pas etre appelé
-            foreach (Image img in imgsComp)
-                img.raycastTarget = false;
-        }
+        GameManagerTimbre.Instance.isDragging = true;
+        GameManagerTimbre.Instance.draggedObject = gameObject;
+        // je déclare que si je drag, la fonction ne peut pas etre appelé
+        foreach (Image img in imgsComp)
+            img.raycastTarget = false;
     }
 
     // Le truc magique -> Dis ou bouger la souris
