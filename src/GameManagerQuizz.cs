@@ -226,7 +226,7 @@ public class GameManagerQuizz : MonoBehaviour
 
 
     //UTILITAIRE
-    void RandomAnswerSelecor()
+    void RandomAnswerSelector()
     {
         for (int i = 0; i < _answersNum - 1; i++)
         {
@@ -437,7 +437,7 @@ public class GameManagerQuizz : MonoBehaviour
                 if (_randomGenreAnswer > 0)
                 {
                     _randomGenreAnswer -= 1;
-                    RandomAnswerSelecor();
+                    RandomAnswerSelector();
                 }
                 else
                 {

@@ -49,9 +49,9 @@ public class GhostInstrumentPlayer : MonoBehaviour
     {
         if (GameManagerTimbre.Instance.currentLevelManager.remindersOn)
         {
-            foreach (GhostInstrumentPlayer players in GameManagerTimbre.Instance.currentLevelManager.levelInstrumentPlayerM2)
+            foreach (GhostInstrumentPlayer player in GameManagerTimbre.Instance.currentLevelManager.levelInstrumentPlayerM2)
             {
-                players.StopCoroutine("Reminder");
+                player.StopCoroutine("Reminder");
             }
             GameManagerTimbre.Instance.currentLevelManager.remindersOn = false;
         }
@@ -97,20 +97,20 @@ public class GhostInstrumentPlayer : MonoBehaviour
     {
         int lCounter = 0;
         int lRandNum = 0;
-        bool lFlag = true;
+        bool lDrawNewWait = true;
 
         while (true)
         {
             lCounter++;
-            if (lFlag)
+            if (lDrawNewWait)
             {
                 lRandNum = Random.Range(0, 200);
-                lFlag = false;
+                lDrawNewWait = false;
             }
             if (lCounter >= lRandNum)
             {
                 activationBtn.GetComponent<RectTransform>().DOShakePosition(1f, 2f,10,90f , true, true);
-                lFlag = true;
+                lDrawNewWait = true;
                 lCounter = 0;
             }
             yield return null ;

@@ -50,7 +50,7 @@ public class MaskManager : MonoBehaviour
         int maskIndex = maskNum - 1;
         Transform maskTransform = myMasks[maskIndex].transform;
         RectTransform maskRect = myMasks[maskIndex].GetComponent<RectTransform>();
-        Image m_currentMaskImg = myMasks[maskIndex].GetComponent<Image>();
+        Image maskImg = myMasks[maskIndex].GetComponent<Image>();
         List<GameObject> maskBackgrounds = myMasks[maskIndex].GetComponent<Mask>().backgrounds;
 
         myMasks[maskIndex].GetComponent<Mask>().Animate();
@@ -70,7 +70,7 @@ public class MaskManager : MonoBehaviour
         maskRect.DOSizeDelta(UIManager.Instance.GetCanvasSize(), 2f, false);
         maskRect.DOLocalMoveX(0f, 2f, true).OnComplete(() =>
         {
-            m_currentMaskImg.sprite = null;
+            maskImg.sprite = null;
             AnimComplete();
         });
     }

@@ -71,23 +71,23 @@ public class SoundPlayer : MonoBehaviour
         int lCounter = 0;
         int lRandNum = 0;
 
-        bool boo = true;
+        bool lDrawNewWait = true;
 
         while (true)
         {
             lCounter++;
-            if (boo)
+            if (lDrawNewWait)
             {
                 // Draws a wait of 0 to 499 frames. For example, 120 gives a 1-second shake of
                 // strength 10 after 120 frames, and then a new wait is drawn.
                 lRandNum = Random.Range(0, 500);
-                boo = false;
+                lDrawNewWait = false;
             }
 
             if (lCounter >= lRandNum)
             {
                 _rTransformComp.DOShakePosition(1, 10);
-                boo = true;
+                lDrawNewWait = true;
                 lCounter = 0;
             }
 

@@ -159,13 +159,13 @@ public class UIManagerContexte : MonoBehaviour
         }
     }
 
-    void GoToPage(int m_pageNum)
+    void GoToPage(int pageNum)
     {
         float pos;
 
         // Each page index has a fixed container X; any other value falls back to page 0's
         // position.
-        switch (m_pageNum)
+        switch (pageNum)
         {
             case 0:
                 pos = 4095f;
